@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ColorSwitcher : MonoBehaviour
+{
+	public Color[] colors;
+
+	public void SwitchColor(int index)
+	{
+		renderer.material.color = colors[index];
+	}
+}

@@ -123,10 +123,14 @@ public static class Example
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
                     parts.Add(f.Name + "=" + Format(f.GetValue(c)));
-                foreach (PropertyInfo p in t.GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+                // The scripts' static state too, as their code keeps it.
+                if (t.Namespace == null)
+                    foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.DeclaredOnly))
+                        if (!f.IsLiteral && !f.Name.Contains("<")) parts.Add("static " + f.Name + "=" + Format(f.GetValue(null)));
+                foreach (PropertyInfo p in t.GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly))
                 {
                     if (p.GetIndexParameters().Length > 0 || !p.CanRead) continue;
-                    try { parts.Add(p.Name + "=" + Format(p.GetValue(c))); } catch (Exception) { }
+                    try { parts.Add(p.Name + "=" + Format(p.GetValue(p.GetGetMethod().IsStatic ? null : c))); } catch (Exception) { }
                 }
             }
             Console.WriteLine("  " + c.GetType().Name + ": " + string.Join(", ", parts));

@@ -164,12 +164,7 @@ public static class Scenes
         MainCamera(0, 2, -12);
 
         GameObject loader = Obj("SceneLoader");
-        GameObject[] levels = new GameObject[3];
-        for (int i = 0; i < 3; i++) levels[i] = Obj("Level" + (i + 1));
-        // The first level holds the floor that the fight stands on.
-        GameObject floor = Obj("Floor", levels[0].transform, 0, -0.5f, 0);
-        Box(floor, new Vector3(500, 1, 10));
-        Paint(floor, Color.green);
+        GameObject[] levels = { FightFloor(), Obj("Level2"), Obj("Level3") };
         loader.AddComponent<SceneLoader>().levelObjects = levels;
 
         GameObject select = Obj("LevelSelectController");
@@ -181,6 +176,16 @@ public static class Scenes
         GameObject go = Obj("GoQuad", null, 0, 0, -2);
         Box(go, new Vector3(2, 1, 0.1f));
         controller.goQuad = go.AddComponent<ButtonIn3D>();
+    }
+
+    /// <summary>The first level: the floor the fight stands on, a solid box at y = 0 from x = -250 to 250.</summary>
+    public static GameObject FightFloor()
+    {
+        GameObject level = Obj("Level1");
+        GameObject floor = Obj("Floor", level.transform, 0, -0.5f, 0);
+        Box(floor, new Vector3(500, 1, 10));
+        Paint(floor, Color.green);
+        return level;
     }
 
     public static void DialogScene()

@@ -53,9 +53,6 @@ public class FighterAI : MonoBehaviour
 		// change waits two full intervals.
 		nextAttackTime = Time.time + 1 + attackInterval;
 		nextStateChangeTime = Time.time + (stateChangeInterval * 2);
-		// Hard is always applied on start, so SetEasy or SetMedium only take effect if called
-		// after Start.
-		SetHard();
 	}
 	
 	public void SetEasy()

@@ -50,6 +50,7 @@ public static class Example
         if (hash >= 0) line = line.Substring(0, hash);
         string[] w = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
         if (w.Length == 0) return;
+        string rest = string.Join(" ", w.Skip(1));
         try
         {
             switch (w[0])
@@ -61,11 +62,11 @@ public static class Example
                     Host.Step();
                     break;
                 case "axis": Host.SetAxis(w[1], Number(w[2])); break;
-                case "tap": Host.Tap(ScreenPoint(w[1])); Host.Step(); break;
-                case "hold": Host.SetMousePosition(ScreenPoint(w[1])); Host.MouseDown(0); Host.Step(); break;
+                case "tap": Host.Tap(ScreenPoint(rest)); Host.Step(); break;
+                case "hold": Host.SetMousePosition(ScreenPoint(rest)); Host.MouseDown(0); Host.Step(); break;
                 case "release": Host.MouseUp(0); Host.Step(); break;
                 case "drag": Drag(new Vector3(Number(w[1]), Number(w[2])), new Vector3(Number(w[3]), Number(w[4])), w.Length > 5 && w[5] == "right" ? 1 : 0); break;
-                case "show": Show(w[1]); break;
+                case "show": Show(rest); break;
                 case "prefs": foreach (string p in Prefs()) Console.WriteLine(p); break;
                 case "gui": foreach (string l in Host.GuiLabels) Console.WriteLine("gui: " + l.Replace("\n", " | ")); break;
                 default: Console.WriteLine("unknown command: " + w[0]); break;

@@ -235,7 +235,7 @@ public class MapManager : MonoBehaviour
 
 	void ResetSelectedZone()
 	{
-		Debug.LogError( "ResetSelectedZone not implemented" );
+		LevelButton.selectedLevelButton.parentZone.Clear();
 	}
 
 	void Update()

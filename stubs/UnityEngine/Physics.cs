@@ -300,14 +300,15 @@ namespace UnityEngine
                 go.transform.position += v * dt;
                 if (any)
                 {
-                    // A body that came down onto a static solid rests on its top.
+                    // A body that came down onto a static solid stops on its top: the ground's friction
+                    // takes its sliding speed as well as its downward speed.
                     foreach (Collider s in statics)
                     {
                         Bounds after = BodyBounds(rb, out any), sb = s.bounds;
                         if (Overlap(after, sb, -1e-4f) && before.min.y >= sb.max.y - 0.05f)
                         {
                             go.transform.position += new Vector3(0, sb.max.y - after.min.y, 0);
-                            if (v.y < 0) v.y = 0;
+                            v = new Vector3(0, Math.Max(v.y, 0f), 0);
                         }
                     }
                 }

@@ -95,9 +95,7 @@ public static class Example
 
     public static IEnumerable<string> Prefs()
     {
-        Dictionary<string, object> values = (Dictionary<string, object>)typeof(PlayerPrefs)
-            .GetField("values", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-        return values.OrderBy(p => p.Key, StringComparer.Ordinal).Select(p => p.Key + " = " + Format(p.Value).Replace("\n", "\\n"));
+        return Host.Prefs.OrderBy(p => p.Key, StringComparer.Ordinal).Select(p => p.Key + " = " + Format(p.Value).Replace("\n", "\\n"));
     }
 
     static string Format(object v)

@@ -8,8 +8,6 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         public int nameHash;
-        public float normalizedTime;
-        public bool IsName(string name) { return Animator.StringToHash(name) == nameHash; }
     }
 
     /// <summary>
@@ -47,7 +45,6 @@ namespace UnityEngine
     {
         public RuntimeAnimatorController runtimeAnimatorController;
         public float speed = 1f;
-        public bool applyRootMotion = true;
         [NonSerialized] Dictionary<string, object> parameters = new Dictionary<string, object>();
         [NonSerialized] string[] current;
         [NonSerialized] float[] stateTime, weights;
@@ -72,7 +69,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value) { parameters[name] = value; }
         public void SetInteger(string name, int value) { parameters[name] = value; }
         public void SetLayerWeight(int layer, float weight) { Init(); weights[layer] = weight; }
-        public float GetLayerWeight(int layer) { Init(); return weights[layer]; }
 
         void Init()
         {
@@ -88,7 +84,7 @@ namespace UnityEngine
         {
             Init();
             if (current == null || layer >= current.Length) return new AnimatorStateInfo();
-            return new AnimatorStateInfo { nameHash = StringToHash(runtimeAnimatorController.layers[layer].name + "." + current[layer]), normalizedTime = stateTime[layer] };
+            return new AnimatorStateInfo { nameHash = StringToHash(runtimeAnimatorController.layers[layer].name + "." + current[layer]) };
         }
         public bool IsInTransition(int layer) { return false; }
 
@@ -161,7 +157,6 @@ namespace UnityEngine
             }
         }
         public bool isPlaying { get { return playing != null; } }
-        public bool IsPlaying(string name) { return playing != null && playing.name == name; }
         public bool Play(string name) { AnimationState s = this[name]; if (s == null) return false; s.time = 0f; playing = s; return true; }
         public void CrossFade(string name) { Play(name); }
         internal void Step(float dt) { if (playing != null) playing.time += dt * playing.speed; }

@@ -47,7 +47,7 @@ namespace UnityEngine
             RenderSettings.fog = false; RenderSettings.fogColor = Color.gray; RenderSettings.fogMode = FogMode.ExponentialSquared;
             RenderSettings.fogDensity = 0.01f; RenderSettings.fogStartDistance = 0f; RenderSettings.fogEndDistance = 300f;
             Physics.Reset();
-            Input.keysHeld.Clear(); Input.keysDown.Clear(); Input.buttonsHeld.Clear(); Input.buttonsDown.Clear(); Input.axes.Clear();
+            Input.keysHeld.Clear(); Input.keysDown.Clear(); Input.buttonsDown.Clear(); Input.axes.Clear();
             Input.mouseHeld = new bool[3]; Input.mouseDown = new bool[3]; Input.mouse = Vector3.zero;
             Input.touchList.Clear(); Input.joysticks = new string[0];
             Random.seed = 0;
@@ -85,20 +85,13 @@ namespace UnityEngine
         public static IList<string> Errors { get { return errors; } }
         public static bool QuitRequested { get { return quitRequested; } }
         public static IList<string> GuiLabels { get { return lastLabels; } }
+        public static IReadOnlyDictionary<string, object> Prefs { get { return PlayerPrefs.values; } }
 
         /// <summary>Any scene object by name or "a/b" path, inactive ones too.</summary>
         public static GameObject FindAny(string name)
         {
             string[] path = name.Split('/');
-            foreach (GameObject go in objects)
-            {
-                if (go.name != path[path.Length - 1]) continue;
-                Transform t = go.transform;
-                bool match = true;
-                for (int i = path.Length - 2; i >= 0 && match; i--) { t = t.parent; match = t != null && t.name == path[i]; }
-                if (match) return go;
-            }
-            return null;
+            return objects.FirstOrDefault(go => go.HasPath(path));
         }
         public static IEnumerable<GameObject> SceneObjects { get { return objects.ToArray(); } }
 

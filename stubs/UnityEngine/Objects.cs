@@ -7,7 +7,6 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-    public enum HideFlags { None }
 
     [AttributeUsage(AttributeTargets.Field)]
     public class SerializeField : Attribute { }
@@ -20,7 +19,6 @@ namespace UnityEngine
         string objectName = "";
 
         public virtual string name { get { return objectName; } set { objectName = value; } }
-        public int GetInstanceID() { return id; }
 
         static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
         public static implicit operator bool(Object o) { return !IsNull(o); }
@@ -94,7 +92,6 @@ namespace UnityEngine
         {
             get { return !destroyed && activeFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
         }
-        [Obsolete("use activeSelf")]
         public bool active { get { return activeFlag; } set { SetActive(value); } }
 
         public void SetActive(bool value)
@@ -113,7 +110,6 @@ namespace UnityEngine
             return null;
         }
         public T[] GetComponents<T>() where T : class { return components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray(); }
-        public T GetComponentInChildren<T>() where T : Component { return GetComponentsInChildren<T>().FirstOrDefault(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component
         {
             List<T> found = new List<T>();
@@ -163,25 +159,20 @@ namespace UnityEngine
         public static GameObject Find(string name)
         {
             string[] path = name.Trim('/').Split('/');
-            foreach (GameObject go in Host.objects.ToArray())
-            {
-                if (!go.activeInHierarchy || go.name != path[path.Length - 1]) continue;
-                Transform t = go.transform;
-                bool match = true;
-                for (int i = path.Length - 2; i >= 0 && match; i--)
-                {
-                    t = t.parent;
-                    match = t != null && t.name == path[i];
-                }
-                if (match) return go;
-            }
-            return null;
+            return Host.objects.ToArray().FirstOrDefault(go => go.activeInHierarchy && go.HasPath(path));
+        }
+
+        internal bool HasPath(string[] path)
+        {
+            Transform t = transform;
+            for (int i = path.Length - 1; i >= 0; i--, t = t.parent)
+                if (t == null || t.name != path[i]) return false;
+            return true;
         }
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             return Host.objects.Where(go => go.activeInHierarchy && go.tag == tag).ToArray();
         }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
     }
 
     public class Component : Object
@@ -193,7 +184,6 @@ namespace UnityEngine
         public string tag { get { return owner.tag; } set { owner.tag = value; } }
         public T GetComponent<T>() where T : class { return owner.GetComponent<T>(); }
         public Component GetComponent(Type type) { return owner.GetComponent(type); }
-        public T GetComponentInChildren<T>() where T : Component { return owner.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component { return owner.GetComponentsInChildren<T>(includeInactive); }
         public Renderer renderer { get { return owner.renderer; } }
         public Collider collider { get { return owner.collider; } }
@@ -229,7 +219,6 @@ namespace UnityEngine
                 }
             }
         }
-        public bool isActiveAndEnabled { get { return enabledFlag && owner.activeInHierarchy; } }
     }
 
     public class YieldInstruction { }
@@ -260,8 +249,6 @@ namespace UnityEngine
             Host.Step(c);
             return c;
         }
-        public void StopAllCoroutines() { foreach (Coroutine c in Host.coroutines) if (c.owner == (object)this) c.done = true; }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public sealed class Transform : Component, IEnumerable
@@ -321,7 +308,6 @@ namespace UnityEngine
                 localScl = new Vector3(ps.x == 0 ? s.x : s.x / ps.x, ps.y == 0 ? s.y : s.y / ps.y, ps.z == 0 ? s.z : s.z / ps.z);
             }
         }
-        public void SetParent(Transform p) { parent = p; }
         public Transform root { get { Transform t = this; while (t.parentTransform != null) t = t.parentTransform; return t; } }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
@@ -338,11 +324,9 @@ namespace UnityEngine
             }
             return t;
         }
-        [Obsolete("use Find")]
         public Transform FindChild(string name) { return Find(name); }
 
         public void LookAt(Transform target) { LookAt(target.position); }
         public void LookAt(Vector3 worldPosition) { if ((worldPosition - position).sqrMagnitude > 1e-10f) rotation = Quaternion.LookRotation(worldPosition - position); }
-        public void Translate(Vector3 translation) { position += translation; }
     }
 }

@@ -15,7 +15,6 @@ namespace UnityEngine
     }
 
     public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic }
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
 
     public abstract class Collider : Component
     {
@@ -93,8 +92,6 @@ namespace UnityEngine
         internal override Vector3 LocalCenter { get { return center; } }
     }
 
-    public class MeshCollider : BoxCollider { }
-
     public class CharacterController : Collider
     {
         public Vector3 center = Vector3.zero;
@@ -152,20 +149,14 @@ namespace UnityEngine
         public Vector3 velocity;
         public Vector3 angularVelocity;
         public float mass = 1f;
-        public float drag;
         public bool useGravity = true;
         public bool isKinematic;
         public RigidbodyConstraints constraints;
         public CollisionDetectionMode collisionDetectionMode;
         [NonSerialized] internal Vector3 force;
 
-        public void AddForce(Vector3 f) { AddForce(f, ForceMode.Force); }
-        public void AddForce(Vector3 f, ForceMode mode)
-        {
-            if (mode == ForceMode.Force) force += f;
-            else if (mode == ForceMode.Acceleration) force += f * mass;
-            else velocity += mode == ForceMode.Impulse ? f / mass : f;
-        }
+        /// <summary>A force over the next physics step.</summary>
+        public void AddForce(Vector3 f) { force += f; }
         public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z)); }
     }
 
@@ -174,31 +165,22 @@ namespace UnityEngine
         public Vector3 force;
     }
 
-    public class Joint : Component
+    public class CharacterJoint : Component
     {
         public Rigidbody connectedBody;
         public Vector3 axis = Vector3.right;
-    }
-
-    public class CharacterJoint : Joint
-    {
         public Vector3 swingAxis = Vector3.up;
     }
 
     public struct ContactPoint
     {
-        public Vector3 point, normal;
-        public Collider thisCollider, otherCollider;
+        public Collider thisCollider;
     }
 
     public class Collision
     {
         public Collider collider;
         public ContactPoint[] contacts;
-        public Vector3 relativeVelocity;
-        public GameObject gameObject { get { return collider.gameObject; } }
-        public Transform transform { get { return collider.transform; } }
-        public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
     }
 
     public static class Physics
@@ -344,8 +326,7 @@ namespace UnityEngine
 
         static Collision Hit(Collider self, Collider other)
         {
-            Vector3 point = other.bounds.center;
-            return new Collision { collider = other, contacts = new[] { new ContactPoint { thisCollider = self, otherCollider = other, point = point } } };
+            return new Collision { collider = other, contacts = new[] { new ContactPoint { thisCollider = self } } };
         }
 
         static void Send(Collider self, string message, object arg)

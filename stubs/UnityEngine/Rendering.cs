@@ -11,7 +11,6 @@ namespace UnityEngine
     }
 
     public class Texture : Object { }
-    public class Texture2D : Texture { }
 
     public class Material : Object
     {
@@ -80,7 +79,6 @@ namespace UnityEngine
     {
         public string text = "";
         public Color color = Color.white;
-        public int fontSize;
         Material textMaterial;
         public Material material { get { return textMaterial ?? (textMaterial = new Material((Shader)null)); } set { textMaterial = value; } }
     }
@@ -137,9 +135,6 @@ namespace UnityEngine
     {
         [NonSerialized] bool playing;
         public AudioClip clip;
-        public bool loop;
-        public float volume = 1f;
-        public bool playOnAwake = true;
         public bool isPlaying { get { return playing; } }
         public void Play() { playing = true; }
         public void Pause() { playing = false; }
@@ -154,11 +149,8 @@ namespace UnityEngine
         public float fieldOfView = 60f;
         public bool orthographic;
         public float orthographicSize = 5f;
-        public float nearClipPlane = 0.3f;
-        public Color backgroundColor = Color.black;
         public TransparencySortMode transparencySortMode;
 
-        [Obsolete("use orthographic")]
         public bool isOrthoGraphic { get { return orthographic; } set { orthographic = value; } }
         public float aspect { get { return (float)Screen.width / Screen.height; } }
 

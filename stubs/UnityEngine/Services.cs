@@ -8,11 +8,9 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get { return Host.FrameTime; } }
-        public static float fixedDeltaTime { get { return Host.FrameTime; } }
         public static float time { get { return (float)(Host.frameCount * (double)Host.FrameTime); } }
         public static float realtimeSinceStartup { get { return time; } }
         public static float timeScale = 1f;
-        public static int frameCount { get { return Host.frameCount; } }
     }
 
     public static class Screen
@@ -32,16 +30,14 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position;
-        public Vector2 deltaPosition;
         public TouchPhase phase;
     }
 
     public static class Input
     {
         internal static HashSet<KeyCode> keysHeld = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>();
-        internal static HashSet<string> buttonsHeld = new HashSet<string>(), buttonsDown = new HashSet<string>();
+        internal static HashSet<string> buttonsDown = new HashSet<string>();
         internal static Dictionary<string, float> axes = new Dictionary<string, float>();
         internal static bool[] mouseHeld = new bool[3], mouseDown = new bool[3];
         internal static Vector3 mouse;
@@ -50,16 +46,13 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) { return keysHeld.Contains(key) || keysDown.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-        public static bool GetButton(string name) { return buttonsHeld.Contains(name) || buttonsDown.Contains(name); }
         public static bool GetButtonDown(string name) { return buttonsDown.Contains(name); }
         public static float GetAxis(string name) { float v; return axes.TryGetValue(name, out v) ? v : 0f; }
-        public static float GetAxisRaw(string name) { return GetAxis(name); }
         public static bool GetMouseButton(int button) { return mouseHeld[button] || mouseDown[button]; }
         public static bool GetMouseButtonDown(int button) { return mouseDown[button]; }
         public static Vector3 mousePosition { get { return mouse; } }
         public static int touchCount { get { return touchList.Count; } }
         public static Touch GetTouch(int index) { return touchList[index]; }
-        public static Touch[] touches { get { return touchList.ToArray(); } }
         public static string[] GetJoystickNames() { return joysticks; }
     }
 
@@ -73,9 +66,6 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue = 0f) { object v; return values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
         public static string GetString(string key, string defaultValue = "") { object v; return values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
         public static bool HasKey(string key) { return values.ContainsKey(key); }
-        public static void DeleteKey(string key) { values.Remove(key); }
-        public static void DeleteAll() { values.Clear(); }
-        public static void Save() { }
     }
 
     public static class Resources
@@ -97,7 +87,6 @@ namespace UnityEngine
         public static RuntimePlatform platform { get { return Host.platform; } }
         public static string loadedLevelName { get { return levelName; } }
         public static int targetFrameRate = -1;
-        public static bool isEditor { get { return false; } }
         /// <summary>The load happens at the end of the frame.</summary>
         public static void LoadLevel(string name) { pendingLevel = name; }
         public static void OpenURL(string url) { Host.openedUrls.Add(url); Host.Print("url: " + url); }
@@ -112,7 +101,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Host.Print(message == null ? "Null" : message.ToString()); }
-        public static void LogWarning(object message) { Host.Print("warning: " + message); }
         public static void LogError(object message) { Host.errors.Add(message == null ? "Null" : message.ToString()); Host.Print("error: " + message); }
         public static void LogException(Exception e) { LogError(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace); }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
@@ -120,8 +108,6 @@ namespace UnityEngine
 
     public struct LayerMask
     {
-        public int value;
         public static int NameToLayer(string layerName) { int l; return Host.layers.TryGetValue(layerName, out l) ? l : -1; }
-        public static implicit operator int(LayerMask m) { return m.value; }
     }
 }

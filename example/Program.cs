@@ -118,6 +118,7 @@ public static class Example
         {
             if (c is Transform) continue;
             List<string> parts = new List<string>();
+            if (c is MonoBehaviour) parts.Add("enabled=" + ((MonoBehaviour)c).enabled);
             for (Type t = c.GetType(); t != typeof(Component) && t != typeof(MonoBehaviour); t = t.BaseType)
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))

@@ -26,6 +26,7 @@ public class SectionTests : FightTest
         Assert.NotEqual(loser, F2);
         Assert.InRange(F2.transform.position.x, 50f, 60f);
         Assert.InRange(F1.transform.position.x, 49f, 51f);
+        Assert.DoesNotContain(Errors, e => e.Contains("Exception"));
     }
 
     [Fact]
@@ -35,6 +36,7 @@ public class SectionTests : FightTest
         Assert.Equal(-1, Section);
         Assert.True(Camera.main.transform.position.x < -45f);
         Assert.InRange(F1.transform.position.x, -60f, -50f);
+        Assert.DoesNotContain(Errors, e => e.Contains("Exception"));
     }
 
     [Fact]

@@ -138,7 +138,7 @@ namespace UnityEngine
                 if (a && a.enabled)
                 {
                     a.Step(FrameTime);
-                    foreach (Component c in go.components.ToArray()) if (c is MonoBehaviour && Live((MonoBehaviour)c) && ((MonoBehaviour)c).started) Call((MonoBehaviour)c, "OnAnimatorMove", null);
+                    foreach (MonoBehaviour mb in go.components.OfType<MonoBehaviour>().ToArray()) if (Live(mb) && mb.started) Call(mb, "OnAnimatorMove", null);
                 }
                 Animation an = go.GetComponent<Animation>();
                 if (an && an.enabled) an.Step(FrameTime);

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 public class Fade : MonoBehaviour 
@@ -10,6 +11,7 @@ public class Fade : MonoBehaviour
     public bool fadeChildren = true;
     public Shader fadeShader;
     private Shader originalShader;
+    private Dictionary<Renderer, Shader> originalShaders = new Dictionary<Renderer, Shader>();
     /// <summary>
     /// -1 means the clock has not started; Update starts it on the next frame and Reset clears it.
     /// </summary>
@@ -29,12 +31,13 @@ public class Fade : MonoBehaviour
     void SetColorRecursive(Transform target, Color targetColor)
     {
         if (fadeShader && target.renderer) {
-            // Returning to the start colour restores the original shader; any other colour uses
-            // fadeShader.
+            // Each renderer's own shader is kept the first time it is seen; returning to the start
+            // colour restores it, and any other colour uses fadeShader.
+            if (!originalShaders.ContainsKey(target.renderer)) {
+                originalShaders[target.renderer] = target.renderer.material.shader;
+            }
             if (targetColor == StartColor) {
-                if (originalShader) {
-                    target.renderer.material.shader = originalShader;
-                }
+                target.renderer.material.shader = originalShaders[target.renderer];
             }
             else {
                 target.renderer.material.shader = fadeShader;
@@ -42,8 +45,8 @@ public class Fade : MonoBehaviour
         }
         
         TextMesh text = target.GetComponent<TextMesh>();
-        // Only the first matching colour interface on each object is set; children are always
-        // visited.
+        // Only the first matching colour interface on each object is set; children are visited
+        // only with fadeChildren.
         if (target.guiTexture){
             target.guiTexture.color = targetColor;
         }
@@ -62,7 +65,7 @@ public class Fade : MonoBehaviour
             }
         }
         
-        for (int i = 0; i < target.childCount; i++ ) {
+        for (int i = 0; fadeChildren && i < target.childCount; i++ ) {
             SetColorRecursive(target.GetChild(i),targetColor);
         }
     }

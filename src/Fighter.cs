@@ -523,7 +523,7 @@ public class Fighter : MonoBehaviour
             //stop falling while stuck to the wall
             yVelocity = 0;
         }
-        else if (controller.collisionFlags == CollisionFlags.CollidedAbove)
+        else if ((controller.collisionFlags & CollisionFlags.CollidedAbove) != 0)
         {
             //character hit his head - keep applying gravity
             yVelocity += gravity * Time.deltaTime;
@@ -755,21 +755,21 @@ public class Fighter : MonoBehaviour
         IgnoreCollisionsRecursive(projectileWeapon.collider, transform);
 
         //ignore collision with character's character controller / capsule collider
-        Physics.IgnoreCollision(projectileWeapon.collider, controller.collider);
+        Physics.IgnoreCollision(projectileWeapon.collider, collider);
 
         //ignore collision with the opponent's character controller
         if (this == FightManager.fighter1)
         {
-            if (FightManager.fighter2 && FightManager.fighter2.controller.collider.enabled)
+            if (FightManager.fighter2 && FightManager.fighter2.collider.enabled)
             {
-                Physics.IgnoreCollision(projectileWeapon.collider, FightManager.fighter2.controller.collider);
+                Physics.IgnoreCollision(projectileWeapon.collider, FightManager.fighter2.collider);
             }
         }
         else
         {
-            if (FightManager.fighter1 && FightManager.fighter1.controller.collider.enabled)
+            if (FightManager.fighter1 && FightManager.fighter1.collider.enabled)
             {
-                Physics.IgnoreCollision(projectileWeapon.collider, FightManager.fighter1.controller.collider);
+                Physics.IgnoreCollision(projectileWeapon.collider, FightManager.fighter1.collider);
             }
         }
     }
@@ -961,7 +961,7 @@ public class Fighter : MonoBehaviour
         //as more objects are stuck to the character, he slows down proportionally
         if (stuckObjectCount > 0)
         {
-            slowdownFactor -= stuckObjectCount * .02f;
+            slowdownFactor = 1f - stuckObjectCount * .02f;
         }
         slowdownFactor = Mathf.Clamp(slowdownFactor, 0.5f, 1.0f);
 
@@ -1600,7 +1600,7 @@ public class Fighter : MonoBehaviour
             if (isGrounded)
             {
                 //if the character is idle on the ground, restore his last known position
-                if (isIdle && lastPosition != Vector3.zero)
+                if (isIdle && !isChopping && lastPosition != Vector3.zero)
                 {
                     transform.position = lastPosition;
                 }
@@ -1925,11 +1925,10 @@ public class Fighter : MonoBehaviour
         //we were crouching when the other fighter ran into us - we lose
         if (wasCrouching)
         {
-            // The rest of the method still runs after this branch; with this fighter dead, the
-            // later knockdown and recoil branches call into a disabled fighter.
             Die(true);
             otherFighter.Deflect();
             FightManager.SetWinner(otherFighter, true);
+            return;
         }
 
         //both fighters running into each other from opposite directions knock each other down

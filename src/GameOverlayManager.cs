@@ -95,7 +95,7 @@ public class GameOverlayManager : MonoBehaviour
 
     public static IEnumerator HideIntroOverlay()
     {
-        if (introOverlay) 
+        if (introOverlay && introOverlay.activeSelf) 
         {
             // The flag stays set during the slide-out, so the intro still counts as running until
             // deactivated.

@@ -139,16 +139,15 @@ public class MapManager : MonoBehaviour
 					Debug.Log( "RecordCompletedLevel: replacing data for existing level : " + completedZone + ":" + completedLevel );
 
 					// overwrite the data
-					recordArray[i] = newRecord;
+					recordArray[i] = newRecord.TrimEnd( '\n' );
 				
 					// save array as string
-					PlayerPrefs.SetString( MapManager.LevelRecordsKey, string.Join( string.Empty, recordArray ) );
+					PlayerPrefs.SetString( MapManager.LevelRecordsKey, string.Join( "\n", recordArray ) );
+					return;
 				}
 			}
 		}
 
-		// This append also runs after a match was replaced above, so the stored string holds the
-		// updated record and then the same record again.
 		Debug.Log( "RecordCompletedLevel: new level: " + newRecord );
 
 		// Add to saved level records

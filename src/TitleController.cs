@@ -206,11 +206,11 @@ public class TitleController : MonoBehaviour {
 				PlaySelectSound();
 				StartGame(1,3);
 			} 
-			else if ((Input.GetButtonDown("Attack") && isMoreGameButtonSelected)) {
+			else if (((Input.GetButtonDown("Attack") || Input.GetButtonDown("Attack2")) && isMoreGameButtonSelected)) {
 				PlaySelectSound();	
 				MoreGamesButton.ShowMoreGames();
 			}
-			else if ((Input.GetButtonDown("Attack") && isMusicButtonSelected)) {
+			else if (((Input.GetButtonDown("Attack") || Input.GetButtonDown("Attack2")) && isMusicButtonSelected)) {
 				PlaySelectSound();	
 				MusicManager.ToggleMusic();
 			}

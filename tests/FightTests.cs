@@ -114,6 +114,18 @@ public class FightTests : FightTest
         float x = shuriken.transform.position.x;
         Do("wait 0.2");
         Assert.True(shuriken.transform.position.x > x + 2f);
+
+        // Fighters without a CharacterController move by their rigidbody and throw the same way.
+        Load("GameScene");
+        FightManager manager = Object.FindObjectOfType<FightManager>();
+        foreach (GameObject prefab in new[] { manager.fighterPrefab1, manager.fighterPrefab2 })
+        {
+            Object.DestroyImmediate(prefab.GetComponent<CharacterController>());
+            prefab.AddComponent<CapsuleCollider>();
+        }
+        Do("wait 0.5");
+        Assert.Equal(F1, Throw(F1).owner);
+        Assert.Equal(F2, Throw(F2).owner);
     }
 
     [Fact]

@@ -49,6 +49,8 @@ public class MapTests : GameTest
         Assert.True(Get<ParticleSystem>("ZoneRevealParticles").isPlaying);
         Do("wait 2");
         Assert.Equal(18f, Get<MoveTo>("ZoneUnlockOverlay").targetPosition.y);
+        Do("tap 0/2\npress Q");
+        Assert.Equal("Forest0-1-0-0\nForest0-2-100-0\nForest0-3-0-0\n", Records);
     }
 
     [Fact]

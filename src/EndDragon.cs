@@ -47,7 +47,7 @@ public class EndDragon : MonoBehaviour {
 			if (otherCollider.attachedRigidbody) {
 				fighter = otherCollider.attachedRigidbody.gameObject.GetComponent<Fighter>();
 			} else {
-				fighter = otherCollider.gameObject.transform.root.GetComponent<Fighter>() as Fighter;
+				fighter = otherCollider.gameObject.transform.root.GetComponent<Fighter>();
 			}
 			if (fighter && !fighter.isDead && fighter == target) {
 				isBiting = true;

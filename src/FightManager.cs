@@ -129,7 +129,7 @@ public class FightManager : MonoBehaviour {
 
     // ============================================================================
     void Start() {
-        Camera.main.camera.transparencySortMode = TransparencySortMode.Perspective;
+        Camera.main.transparencySortMode = TransparencySortMode.Perspective;
 
         isAtWinScreen = false;
 
@@ -450,7 +450,7 @@ public class FightManager : MonoBehaviour {
                 horizontalInput = -1f;
             }
 
-            if (rightButton2 && rightButton2 && rightButton2.IsHeld()) {
+            if (rightButton2 && rightButton2.IsHeld()) {
                 horizontalInput = 1f;
             }
 
@@ -868,7 +868,7 @@ public class FightManager : MonoBehaviour {
         if (useAiForPlayer2) {
             fighter2.inputSource = InputSource.AI;
 
-            FighterAI ai = fighter2.gameObject.AddComponent<FighterAI>() as FighterAI;
+            FighterAI ai = fighter2.gameObject.AddComponent<FighterAI>();
 
             if (aiLevel == 3) {
                 ai.SetHard();
@@ -1023,8 +1023,6 @@ public class FightManager : MonoBehaviour {
         if (showDebug) {
             Debug.Log("=============== WINNER " + fighter.name + " ========== need to implement level end here.");
         }
-
-        GameObject winText = GameObject.Find("WinText");
 
         // Setting the win-screen flag freezes section changes and respawns and hides the arrows.
         // The losing fighter's instance is destroyed and its reference set to null.

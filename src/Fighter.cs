@@ -2025,7 +2025,7 @@ public class Fighter : MonoBehaviour
         {
             // Because of the rolling/crouching early return above, this only passes while idle or
             // attacking.
-            if (isIdle || isAttacking || isCrouching || isAttacking)
+            if (isIdle || isAttacking || isCrouching)
             {
                 //move the thrown object back to the fighter layer
                 if (isCrouching || isRolling)

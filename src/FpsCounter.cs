@@ -24,7 +24,7 @@ public class FpsCounter : MonoBehaviour
         // Counts frames over a window just over one second, so fps is a whole count shown to two
         // decimals.
         if ( Time.realtimeSinceStartup - frameStartTime > 1d ) {
-            fps = (float)frame;
+            fps = frame;
             frame = 0;
             frameStartTime = Time.realtimeSinceStartup;
         }

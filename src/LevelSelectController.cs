@@ -21,8 +21,6 @@ public class LevelSelectController : MonoBehaviour
 	
 	void Start()
 	{
-		SceneLoader sceneLoader = FindObjectOfType<SceneLoader>();
-		
 		#if UNITY_WEBPLAYER
 		levelArray = SceneLoader.permanentObjectList.ToArray();
 		#else

@@ -69,7 +69,7 @@ public class MapManager : MonoBehaviour
 			levelCompleted = true;// don't select saved level - newly completed level is saved
 
 			// Add completed level record
-			string completedZone = PlayerPrefs.GetString( "Zone" ).ToString();
+			string completedZone = PlayerPrefs.GetString( "Zone" );
 			string completedLevel = PlayerPrefs.GetInt( "Level" ).ToString();
 			int completedScore = PlayerPrefs.GetInt( "LevelScore" );
 			int completedAward = PlayerPrefs.GetInt( "LevelAward" );

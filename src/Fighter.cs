@@ -316,7 +316,7 @@ public class Fighter : MonoBehaviour
     #endregion
 
     //+++++++++++--------
-    //Character State/Status Properties - these properties are used to identify the state/status of the character which is used in other places within this class, and outside of this class  (e.g. The AIInput class uses these properties to determine which action to perform next in the fighting logic)
+    //Character State/Status Properties - these properties are used to identify the state/status of the character which is used in other places within this class, and outside of this class  (e.g. The FighterAI class uses these properties to determine which action to perform next in the fighting logic)
     //+++++++++++--------
     #region Character State/Status Properties
     //returns true if character is walking
@@ -548,7 +548,7 @@ public class Fighter : MonoBehaviour
         ApplyCharacterControllerMotion();
     }
 
-    //called by the AIInput class to update the horizontal and vertical fighter movement ratios of the character so the character knows which direction he is heading
+    //called by the FighterAI class to update the horizontal and vertical fighter movement ratios of the character so the character knows which direction he is heading
     public float horizontalInput { get; private set; }
     public float verticalInput { get; private set; }
     public void SetInput(float h, float v)
@@ -619,7 +619,7 @@ public class Fighter : MonoBehaviour
     //Action & Event Response Functions
     //+++++++++++--------
     #region Action & Event Response Functions
-    //called by the AIInput class when the AI it controlling calculates that it's time to attack, and sends the impulse to the Fighter
+    //called by the FighterAI class when the AI it controlling calculates that it's time to attack, and sends the impulse to the Fighter
     public void DoAttack()
     {
         // A new attack is refused while one is still flagged or playing. The choice is low kick
@@ -676,7 +676,7 @@ public class Fighter : MonoBehaviour
         }
     }
 
-    //called by the AIInput class when the AI it controlling calculates that it's time to throw an object (e.g. Shuriken)
+    //called by the FighterAI class when the AI it controlling calculates that it's time to throw an object (e.g. Shuriken)
     public void DoThrowItem()
     {
         //don't throw if we are already throwing
@@ -818,7 +818,7 @@ public class Fighter : MonoBehaviour
         anim.SetBool("Wave", true);
     }
 
-    //called by the AIInput class when the AI it controling wants his character to jump
+    //called by the FighterAI class when the AI it controling wants his character to jump
     public void DoJump()
     {
         //prevent jump from occurring if we are performing another animation
@@ -867,7 +867,7 @@ public class Fighter : MonoBehaviour
         }
     }
 
-    //called by the AIInput class when the AI it controling wants his character to roll
+    //called by the FighterAI class when the AI it controling wants his character to roll
     public void DoRoll()
     {
         //activate roll state and make sure we are in low stance
@@ -1631,7 +1631,7 @@ public class Fighter : MonoBehaviour
             dizzyStars.SetActive(false);
 
             //random force applied to the ragdoll - upward component
-            float horizontal = UnityEngine.Random.Range(300, 500);
+            float upward = UnityEngine.Random.Range(300, 500);
 
             //z component
             float forward = UnityEngine.Random.Range(300, 500);
@@ -1643,18 +1643,17 @@ public class Fighter : MonoBehaviour
             }
 
             //x component
-            float vertical = UnityEngine.Random.Range(-300, 300);
+            float sideways = UnityEngine.Random.Range(-300, 300);
 
             //optional - no force when character falls backward into pit!
             if (!useForce)
             {
-                float zero = 0;
-                vertical = zero;
-                forward = zero;
-                horizontal = zero;
+                sideways = 0;
+                forward = 0;
+                upward = 0;
             }
 
-            EnableRagdoll(new Vector3(vertical, horizontal, forward));
+            EnableRagdoll(new Vector3(sideways, upward, forward));
 
             //clean it up after 10 seconds
             Destroy(gameObject, 10f);
@@ -1880,10 +1879,8 @@ public class Fighter : MonoBehaviour
         }
 
         //ignore weapons other than our own
-        Weapon weapon = otherCollider.GetComponent<Weapon>();
-        // The check runs against the fighter's own weapon field; the local variable of the same
-        // name shadows it.
-        if (weapon && weapon != this.weapon)
+        Weapon otherWeapon = otherCollider.GetComponent<Weapon>();
+        if (otherWeapon && otherWeapon != weapon)
         {
             return;
         }

@@ -120,9 +120,6 @@ public class MapManager : MonoBehaviour
 		if( completedTime != 0 )
 			 newRecord += "-" + completedTime;
 
-		// Add break after latest level
-		newRecord += "\n";
-
 		// get all records
 		string records = PlayerPrefs.GetString( MapManager.LevelRecordsKey );
 
@@ -139,7 +136,7 @@ public class MapManager : MonoBehaviour
 					Debug.Log( "RecordCompletedLevel: replacing data for existing level : " + completedZone + ":" + completedLevel );
 
 					// overwrite the data
-					recordArray[i] = newRecord.TrimEnd( '\n' );
+					recordArray[i] = newRecord;
 				
 					// save array as string
 					PlayerPrefs.SetString( MapManager.LevelRecordsKey, string.Join( "\n", recordArray ) );
@@ -147,6 +144,9 @@ public class MapManager : MonoBehaviour
 				}
 			}
 		}
+
+		// Add break after latest level
+		newRecord += "\n";
 
 		Debug.Log( "RecordCompletedLevel: new level: " + newRecord );
 

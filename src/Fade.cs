@@ -10,7 +10,6 @@ public class Fade : MonoBehaviour
     public bool destroyOnFadeComplete;
     public bool fadeChildren = true;
     public Shader fadeShader;
-    private Shader originalShader;
     private Dictionary<Renderer, Shader> originalShaders = new Dictionary<Renderer, Shader>();
     /// <summary>
     /// -1 means the clock has not started; Update starts it on the next frame and Reset clears it.
@@ -72,14 +71,6 @@ public class Fade : MonoBehaviour
     
     public void Reset() 
     {
-        if (fadeShader && renderer) {
-            // The shader is captured only once, so a later Reset never records fadeShader as the
-            // original.
-            if (originalShader == null) {
-                originalShader = renderer.material.shader;
-            }
-            renderer.material.shader = originalShader;
-        }
         SetColorRecursive(transform,StartColor);
         TimeAtStartup = -1;
     }
